@@ -201,7 +201,7 @@ namespace UnityEngine {
 			for (int i = 0; i < 3; i++) {
 				float d = motion[i];
 				var (min, max) = bounds;
-				foreach (Collider other in Engine.Live<Collider> ()) {
+				foreach (Collider other in Engine.Colliders ()) {
 					var (otherMin, otherMax) = other.bounds;
 					if (other == this || other.isTrigger || !Engine.Overlap ((min, max), (otherMin, otherMax), i, 1e-4f))
 						continue;
@@ -229,7 +229,7 @@ namespace UnityEngine {
 		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) {
 			hitInfo = default;
 			direction = direction.normalized;
-			foreach (Collider c in Engine.Live<Collider> ()) {
+			foreach (Collider c in Engine.Colliders ()) {
 				var (min, max) = c.bounds;
 				float enter = 0, exit = maxDistance;
 				for (int i = 0; i < 3; i++) {
@@ -275,8 +275,8 @@ namespace UnityEngine {
 			return original;
 		}
 
-		internal static List<T> Live<T> () => scene.Where (g => g.activeInHierarchy).SelectMany (g => g.components).OfType<T> ()
-			.Where (c => !(c is Collider collider) || collider.enabled).ToList ();
+		internal static List<T> Live<T> () => scene.Where (g => g.activeInHierarchy).SelectMany (g => g.components).OfType<T> ().ToList ();
+		internal static List<Collider> Colliders () => Live<Collider> ().Where (c => c.enabled).ToList ();
 
 		internal static bool Overlap ((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b, int skipAxis = -1, float margin = 0) {
 			for (int i = 0; i < 3; i++)
@@ -339,7 +339,7 @@ namespace UnityEngine {
 		}
 
 		static void DetectTriggers () {
-			List<Collider> colliders = Live<Collider> ();
+			List<Collider> colliders = Colliders ();
 			HashSet<(Collider, Collider)> now = new ();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++) {
