@@ -72,7 +72,7 @@ namespace UnityEngine {
 
 		public static Quaternion LookRotation (Vector3 forward) {
 			Vector3 f = forward.normalized;
-			return Euler (-MathF.Asin (f.y) / Deg, MathF.Atan2 (f.x, f.z) / Deg, 0);
+			return Euler (-MathF.Asin (Math.Clamp (f.y, -1, 1)) / Deg, MathF.Atan2 (f.x, f.z) / Deg, 0);
 		}
 
 		public static float Angle (Quaternion a, Quaternion b) {
