@@ -42,6 +42,11 @@ namespace UnityEngine {
 		public T GetComponent<T> () => components.OfType<T> ().FirstOrDefault ();
 		public bool CompareTag (string tag) => this.tag == tag;
 		public void SetActive (bool value) { activeSelf = value; }
+		internal void Send (string message, object arg) {
+			foreach (MonoBehaviour script in components.OfType<MonoBehaviour> ().ToList ())
+				script.Send (message, arg);
+		}
+
 		internal bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
 		public static GameObject FindGameObjectWithTag (string tag) => Engine.scene.FirstOrDefault (g => g.tag == tag && g.activeInHierarchy);
@@ -202,8 +207,10 @@ namespace UnityEngine {
 				float d = motion[i];
 				var (min, max) = bounds;
 				foreach (Collider other in Engine.Colliders ()) {
+					if (other == this || other.isTrigger)
+						continue;
 					var (otherMin, otherMax) = other.bounds;
-					if (other == this || other.isTrigger || !Engine.Overlap ((min, max), (otherMin, otherMax), i, 1e-4f))
+					if (!Engine.Overlap ((min, max), (otherMin, otherMax), i, 1e-4f))
 						continue;
 					if (d > 0 && max[i] <= otherMin[i] + 1e-4f)
 						d = Math.Min (d, otherMin[i] - max[i]);
@@ -348,10 +355,8 @@ namespace UnityEngine {
 						continue;
 					now.Add ((a, b));
 					if (!touching.Contains ((a, b))) {
-						foreach (MonoBehaviour s in a.gameObject.components.OfType<MonoBehaviour> ().ToList ())
-							s.Send ("OnTriggerEnter", b);
-						foreach (MonoBehaviour s in b.gameObject.components.OfType<MonoBehaviour> ().ToList ())
-							s.Send ("OnTriggerEnter", a);
+						a.gameObject.Send ("OnTriggerEnter", b);
+						b.gameObject.Send ("OnTriggerEnter", a);
 					}
 				}
 			touching = now;
