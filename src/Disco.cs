@@ -3,12 +3,12 @@ using System.Collections;
 
 public class Disco : MonoBehaviour {
 
-	private int rand;
+	private int colorIndex;
 	private Material mat;
 
 	// Use this for initialization
 	void Start () {
-		rand = 0;
+		colorIndex = 0;
 		mat = GetComponent<Renderer> ().material;
 		StartCoroutine (ColorSwap ());
 	}
@@ -27,22 +27,22 @@ public class Disco : MonoBehaviour {
 				mat.color = Color.LerpUnclamped(mat.color, Color.white, 10.0f *Time.deltaTime) ;
 				yield return null;
 			}
-			// Cycles the five colours in order rather than at random.
-			rand = ((rand+1)%5);
-			Color randColor = Color.gray;
-			Debug.Log(rand);
-			switch(rand)
+			// Cycles the five colours in order.
+			colorIndex = ((colorIndex+1)%5);
+			Color nextColor = Color.gray;
+			Debug.Log(colorIndex);
+			switch(colorIndex)
 			{
-			case 4 : randColor = new Color(0.9f, 0, 0.9f); break;
-			case 3 : randColor = Color.green; break;
-			case 2 : randColor = Color.yellow; break;
-			case 1 : randColor = Color.blue; break;
-			case 0 : randColor = Color.red; break;
+			case 4 : nextColor = new Color(0.9f, 0, 0.9f); break;
+			case 3 : nextColor = Color.green; break;
+			case 2 : nextColor = Color.yellow; break;
+			case 1 : nextColor = Color.blue; break;
+			case 0 : nextColor = Color.red; break;
 			}
-			while (mat.color != randColor) {
+			while (mat.color != nextColor) {
 				// Color.Lerp approaches but relies on float rounding and Color's approximate
 				// equality to end the loop.
-				mat.color = Color.Lerp(mat.color, randColor, 10.0f *Time.deltaTime);
+				mat.color = Color.Lerp(mat.color, nextColor, 10.0f *Time.deltaTime);
 				yield return null;
 			}
 			yield return null;
