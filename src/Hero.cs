@@ -307,7 +307,7 @@ public class Hero : MonoBehaviour {
 	void GamejoltScore()
 	{
 		// Check if user is already authenticated on game jolt site.
-		bool authenticated = GameJolt.API.Core.MonoSingleton<GameJolt.API.Manager>.Instance.CurrentUser != null;
+		bool authenticated = Manager.Instance.CurrentUser != null;
 		int score = Score;
 		string scoreText = Score.ToString ();
 		int tableID = 0;
